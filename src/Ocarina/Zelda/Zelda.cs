@@ -204,7 +204,7 @@ public class Zelda
 
 		for(; lexer.Text != null ; lexer.Text=source.ReadLine())
 		{
-			do
+			while (lexer.Text != null && !lexer.Eof)
 			{
 				// A token that matches no pattern drops the rest of that line. The next line is
 				// read, and a Tfinligne is added so the parser still sees the line boundary.
@@ -221,7 +221,7 @@ public class Zelda
 					numligne++;
 				}
 				
-			} while (!lexer.Eof);
+			}
 			
 			Tokens.Add(new TokenInfo(Token.Tfinligne,"\n",numligne));
 			numligne++;				
@@ -652,6 +652,7 @@ public class Zelda
 					catch(BadArgument)
 					{}
 				}
+				operande.valeur = toto.chaine;
 				instruction.LISTE_OPERANDE.Add(operande);
 				Parser_separator();
 				break;
@@ -843,9 +844,15 @@ public class Zelda
 		}
 	}
 
+	/* fonction de recuperation d'erreurs pour la section .data */
 	static void ParserError()
 	{
-		Console.WriteLine("pas encore implementé");
+		erreursyntax++;
+		while(((TokenInfo)Tokens[IndexToken-1]).token!=Token.Tfinligne)
+		{
+			IndexToken++;
+		}
+		Parser_etat1();
 	}
 
 	
@@ -988,10 +995,12 @@ public class Zelda
 		ArrayList elements = ListeInstructions(inst2);
 		bool OK=false;
 		
-		foreach(CodeurInst inst1 in elements)
+		foreach(CodeurInst candidat in elements)
 		{
 			foreach(CodeurInst modele in profils)
 			{
+				// Each profile is tried on its own copy, so a failed profile leaves no rewrite.
+				CodeurInst inst1 = candidat.GetCopy();
 				if (inst1.LISTE_OPERANDE.Count == modele.LISTE_OPERANDE.Count)
 				{
 					OK = false;
