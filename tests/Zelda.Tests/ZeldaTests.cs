@@ -103,15 +103,32 @@ namespace Ocarina.Tests
 				+ "\t\tmov[taille] (registre direct reg) (direct adress)\n"
 				+ "1 erreur(s); la compilation à échoué.", sortie);
 			Assert.Equal("", oxml);
+
+			// no type codes this number: the profile is refused, and no OXML is written
+			sortie = Assembler(".text\nnop\njmp 1" + new string('0', 40) + "\nnop\n", out oxml);
+			Assert.Contains("Les profils possibles pour jmp sont :\n\t\tjmp (direct adress)\n1 erreur(s)", sortie);
+			Assert.Equal("", oxml);
+		}
+
+		[Fact]
+		public void SourceDeDixMilleLignes()
+		{
+			StringBuilder source = new StringBuilder(".text\n");
+			for (int i = 0; i < 10000; i++)
+				source.Append("movb %r1, $5\n");
+			Assembler(source.ToString(), out string oxml);
+			Assert.EndsWith("\t\t<INSTRUCTION nom=\"movb\" code=\"0001 0 01 00000101\" />\n\t</TEXT >\n</ROOTOXML >\n", oxml);
+			Assert.Equal(10006, oxml.Split('\n').Length - 1);
 		}
 
 		[Fact]
 		public void ErreursDeDataPuisDeText()
 		{
-			string sortie = Assembler(".data\ny: .octet\nx: .mot 1\nx: .mot 2\n.text\nfoo\n", out string oxml);
+			string sortie = Assembler(".data\ny: .octet\nx: .mot 1\nx: .mot 2\nz: .octet 300\n.text\nfoo\n", out string oxml);
 			Assert.Contains("L'etiquette x:existe déjà.", sortie);
-			Assert.Contains("Erreur syntaxique Ligne : 5", sortie);
-			Assert.Contains("3 erreur(s); la compilation à échoué.", sortie);
+			Assert.Contains("Erreur syntaxique Ligne : 4\n\tLa valeur 300 ne peut pas être codée par entier8.", sortie);
+			Assert.Contains("Erreur syntaxique Ligne : 6", sortie);
+			Assert.Contains("4 erreur(s); la compilation à échoué.", sortie);
 			Assert.Equal("", oxml);
 		}
 

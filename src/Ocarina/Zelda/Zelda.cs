@@ -2,6 +2,8 @@ using System;
 using System.Reflection;
 using System.IO;
 using System.Collections;
+using System.Runtime.ExceptionServices;
+using System.Threading;
 using Lexer;
 using Ocarina;
 using Ocarina.Codage;
@@ -99,13 +101,18 @@ public class Zelda
 			{
 				// The parser states call each other recursively and never return on their own.
 				// Parsing ends when Tokens[IndexToken] runs past the end of the list and throws.
-				// This catch is the normal exit. Output is written only when no syntax error was
-				// counted.
+				// This catch is the normal exit; any other exception is a fault and is not caught.
+				// Output is written only when no syntax error was counted. The recursion takes a
+				// stack frame per token, so the parser runs on a thread with a large stack.
 				try
 				{
-					Parser();
+					Exception fin = null;
+					Thread analyse = new Thread(delegate() { try { Parser(); } catch(Exception e) { fin = e; } }, 1024*1024*1024);
+					analyse.Start();
+					analyse.Join();
+					ExceptionDispatchInfo.Throw(fin);
 				}
-				catch(Exception)
+				catch(ArgumentOutOfRangeException)
 				{
 					if (erreursyntax!=0)
 					{
@@ -407,6 +414,24 @@ public class Zelda
 			case Token.Tentier_hex :
 			case Token.Tentier_bin :
 			case Token.Tflottant_dec :
+				// la valeur doit pouvoir être codée par le type de la variable
+				string refus = null;
+				try
+				{
+					foreach(CodeurType obj in P_CXML.Types)
+						if ("."+obj.nom == variable.type)
+							Script.GiveMeCode(obj.script,toto.chaine,toto.chaine);
+				}
+				catch(BadArgument e)
+				{
+					refus = e.Message;
+				}
+				if (refus != null)
+				{
+					Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+					Console.WriteLine("\t"+refus);
+					ParserError();
+				}
 				// test si l'étiquette existe déjà
 				if (ChercherEtiquette(etiquette.nom)==null)
 				{
@@ -1125,7 +1150,9 @@ public class Zelda
 		ArrayList liste = new ArrayList();
 		// Only the last dot segment is kept, e.g. "x.reg" gives "reg". A known group expands to
 		// "reg.<item>" for each of its items. An unknown name is returned alone, so literal
-		// parameters such as "adress" still compare directly.
+		// parameters such as "adress" still compare directly. A number that no type can code has
+		// no name and matches nothing.
+		if (nom == null) return liste;
 		nom = nom.Split('.')[nom.Split('.').Length-1];
 		foreach(CodeurParam param in P_CXML.Parametres)
 		{
