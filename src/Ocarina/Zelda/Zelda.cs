@@ -252,9 +252,9 @@ public class Zelda
 	static void Parser()
 	{
 
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tespace:
 			case Token.Tfinligne:
@@ -270,7 +270,7 @@ public class Zelda
 				break;
 				
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"Le fichier doit au moins avoir une section .text .");
 				ParserErrorBase();
 				break;
@@ -280,9 +280,9 @@ public class Zelda
 
 	static void ParserData()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tespace:
 				ParserData();
@@ -291,7 +291,7 @@ public class Zelda
 				Parser_etat1();
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\tfin de ligne attendue.");				
 				ParserError();
 				break;
@@ -306,9 +306,9 @@ public class Zelda
 	 */
 	static void Parser_etat1()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tespace:
 			case Token.Tfinligne:
@@ -316,12 +316,12 @@ public class Zelda
 				break;
 			case Token.Tetiquette :
 				etiquette = new CodeurEtiquette();
-				etiquette.nom=toto.chaine;
+				etiquette.nom=info.chaine;
 				Parser_etiquette_data();
 				break;
 			case Token.Tcommentaire:
 				CodeurComment comment1 = new CodeurComment();
-				comment1.text=toto.chaine;
+				comment1.text=info.chaine;
 				datas.Add(comment1);
 				Parser_etat1();
 				break;
@@ -330,7 +330,7 @@ public class Zelda
 				ParserText();
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"Une etiquette est attendue.(nom de la variable)");				
 				ParserError();
 				break;
@@ -342,15 +342,15 @@ public class Zelda
 	//doit être uniquement declenchée à la sortie d'un espace
 	static void Parser_etiquette_data()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tespace:
 				Parser_etat3();
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"Le type de la variable est attendue.Les types possibles sont "+ExpReg_Type());
 				ParserError();
 				break;
@@ -358,9 +358,9 @@ public class Zelda
 	}
 	static void Parser_etat2()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tespace:
 				Parser_etat5();
@@ -372,19 +372,19 @@ public class Zelda
 	}
 	static void Parser_etat3()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Ttype:
 				variable = new CodeurVariable();
 				// on enleve le ':' à la fin
 				variable.nom = etiquette.nom.Substring(0,etiquette.nom.Length-1);
-				variable.type=toto.chaine;
+				variable.type=info.chaine;
 				Parser_etat2();
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"Un identificateur de type est attendu.Les types possibles sont "+ExpReg_Type());
 				ParserError();
 				break;
@@ -392,9 +392,9 @@ public class Zelda
 	}
 	static void Parser_etat4()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tespace: //ignored
 				Parser_etat5();
@@ -406,9 +406,9 @@ public class Zelda
 	}
 	static void Parser_etat5()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tentier_dec : // valeur numerique
 			case Token.Tentier_hex :
@@ -420,7 +420,7 @@ public class Zelda
 				{
 					foreach(CodeurType obj in P_CXML.Types)
 						if ("."+obj.nom == variable.type)
-							Script.GiveMeCode(obj.script,toto.chaine,toto.chaine);
+							Script.GiveMeCode(obj.script,info.chaine,info.chaine);
 				}
 				catch(BadArgument e)
 				{
@@ -428,7 +428,7 @@ public class Zelda
 				}
 				if (refus != null)
 				{
-					Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+					Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 					Console.WriteLine("\t"+refus);
 					ParserError();
 				}
@@ -437,20 +437,20 @@ public class Zelda
 				{
 					etiquettes.Add(etiquette);
 					datas.Add(etiquette);
-					variable.valeur = toto.chaine;
+					variable.valeur = info.chaine;
 					datas.Add(variable);
 					Parser_protection();
 				}
 				else
 				{
-					Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+					Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 					Console.WriteLine("\t"+"L'etiquette "+etiquette.nom+"existe déjà.");
 					ParserError();
 				}
 				Parser_etat6();
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"Une valeur est attendue .");				
 				ParserError();
 				break;
@@ -459,22 +459,22 @@ public class Zelda
 	}
 	public static void Parser_protection()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tespace :
 				Parser_protection();
 				break;
 			case Token.Tglobext :
-				variable.protection = toto.chaine;
+				variable.protection = info.chaine;
 				Parser_etat1();
 				break;
 			case Token.Tfinligne:
 				Parser_etat1();
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"fin de ligne attendue ou une des directives suivante .global, .extern .");				
 				ParserError();
 				break;
@@ -483,9 +483,9 @@ public class Zelda
 	}
 	static void Parser_etat6()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tespace:
 				Parser_etat6();
@@ -494,7 +494,7 @@ public class Zelda
 				Parser_etat1();
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"fin de ligne attendu.");				
 				ParserError();
 				break;
@@ -503,9 +503,9 @@ public class Zelda
 
 	static void ParserText()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tespace:
 				ParserText();
@@ -514,7 +514,7 @@ public class Zelda
 				Parser_etat7();
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"fin de ligne attendue.");				
 				ParserError();
 				break;
@@ -566,9 +566,9 @@ public class Zelda
 	}
 	static void Parser_etiquette_text()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tespace :
 				Parser_etiquette_text();
@@ -583,13 +583,13 @@ public class Zelda
 				}
 				else
 				{
-					Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+					Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 					Console.WriteLine("\t"+"L'etiquette "+etiquette.nom+"existe déjà.");
 					ParserErrorText();
 				}
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"fin de ligne attendue.");
 				ParserErrorText();
 				break;
@@ -601,10 +601,10 @@ public class Zelda
 	/// </summary>
 	static void Parser_etat9()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
 		CodeurInst inst1;
-		switch(toto.token)
+		switch(info.token)
 		{
 
 			case Token.Tespace:
@@ -620,7 +620,7 @@ public class Zelda
 				}
 				else
 				{
-					Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+					Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 					Console.WriteLine("\t"+"Les profils possibles pour "+instruction.nom+" sont :");
 					foreach(CodeurInst i in ChercherProfils(instruction.nom))
 						Console.WriteLine("\t\t"+i.ToString());					
@@ -628,7 +628,7 @@ public class Zelda
 				}
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"fin de ligne attendue.");				
 				ParserErrorText();
 				break;
@@ -640,16 +640,16 @@ public class Zelda
 	/// </summary>
 	static void Parser_etat10()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
 		CodeurInst inst2;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tident:
 				operande = new CodeurOperande();
 				operande.mode_adressage="direct";
 				operande.parametre = "adress";
-				operande.valeur=toto.chaine;
+				operande.valeur=info.chaine;
 				instruction.LISTE_OPERANDE.Add(operande);
 				Parser_separator();
 				break;
@@ -671,13 +671,13 @@ public class Zelda
 					// ListeInstructions later expands.
 					try
 					{
-						Script.GiveMeCode(obj.script,toto.chaine,toto.chaine);
+						Script.GiveMeCode(obj.script,info.chaine,info.chaine);
 						operande.typepossible.Add(obj.nom);
 					}
 					catch(BadArgument)
 					{}
 				}
-				operande.valeur = toto.chaine;
+				operande.valeur = info.chaine;
 				instruction.LISTE_OPERANDE.Add(operande);
 				Parser_separator();
 				break;
@@ -689,7 +689,7 @@ public class Zelda
 			case Token.Tparam:
 				operande = new CodeurOperande();
 				operande.mode_adressage="registre direct";
-				operande.parametre = toto.chaine;
+				operande.parametre = info.chaine;
 				instruction.LISTE_OPERANDE.Add(operande);
 				Parser_separator();
 				break;
@@ -702,7 +702,7 @@ public class Zelda
 				}
 				else
 				{
-					Console.WriteLine("Erreur smantique Ligne : "+toto.numligne.ToString());
+					Console.WriteLine("Erreur smantique Ligne : "+info.numligne.ToString());
 					Console.WriteLine("\t"+"Les profils possibles pour "+instruction.nom+" sont :");
 					foreach(CodeurInst i in ChercherProfils(instruction.nom))
 						Console.WriteLine("\t\t"+i.ToString());					
@@ -713,7 +713,7 @@ public class Zelda
 				Parser_etat10();
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"fin de ligne attendue ou oprande attendue.");
 				ParserErrorText();
 				break;
@@ -721,10 +721,10 @@ public class Zelda
 	}
 	static void Parser_etat11()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
 
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tentier_dec	 : // valeur numerique
 			case Token.Tentier_hex	 :
@@ -734,25 +734,25 @@ public class Zelda
 				{
 					try
 					{
-						Script.GiveMeCode(obj.script,toto.chaine,toto.chaine);
+						Script.GiveMeCode(obj.script,info.chaine,info.chaine);
 						operande.typepossible.Add(obj.nom);
 					}
 					catch(BadArgument)
 					{}
 				}
-				operande.valeur = toto.chaine;
+				operande.valeur = info.chaine;
 				instruction.LISTE_OPERANDE.Add(operande);
 				Parser_separator();
 				break;
 			case Token.Tident :
 				operande.parametre = "adress";
-				operande.valeur = toto.chaine ;
+				operande.valeur = info.chaine ;
 				operande.mode_adressage = "immediat";
 				instruction.LISTE_OPERANDE.Add(operande);
 				Parser_separator();
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"valeur numérique attendue.");
 				ParserErrorText();
 				break;
@@ -768,9 +768,9 @@ public class Zelda
 	*/
 	static void Parser_etat12()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tentier_dec : // valeur numerique
 			case Token.Tentier_hex :
@@ -779,20 +779,20 @@ public class Zelda
 				{
 					try
 					{
-						Script.GiveMeCode(obj.script,toto.chaine,toto.chaine);
+						Script.GiveMeCode(obj.script,info.chaine,info.chaine);
 						operande.typepossible.Add(obj.nom);
 					}
 					catch(BadArgument)
 					{}
 				}
-				operande.valeur = toto.chaine;
+				operande.valeur = info.chaine;
 				operande.mode_adressage="indirect";
 				operande.parametre = "adress";
 				instruction.LISTE_OPERANDE.Add(operande);
 				Parser_etat13();
 				break;
 			case Token.Tparam:
-				operande.parametre = toto.chaine;
+				operande.parametre = info.chaine;
 				operande.mode_adressage = "indirect";
 				instruction.LISTE_OPERANDE.Add(operande);
 				Parser_etat13();
@@ -802,7 +802,7 @@ public class Zelda
 				break;
 
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"valeur numérique attendue ou registre attendu.");
 				ParserErrorText();
 				break;
@@ -810,9 +810,9 @@ public class Zelda
 	}
 	static void Parser_etat13()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tfermante:
 				Parser_separator();
@@ -821,7 +821,7 @@ public class Zelda
 				Parser_etat13();
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+") attendue.");
 				ParserErrorText();
 				break;
@@ -834,10 +834,10 @@ public class Zelda
 	/// </summary>
 	static void Parser_separator()
 	{
-		TokenInfo toto = (TokenInfo)Tokens[IndexToken];
+		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
 		CodeurInst inst1;
-		switch(toto.token)
+		switch(info.token)
 		{
 			case Token.Tespace:
 				Parser_separator();
@@ -851,7 +851,7 @@ public class Zelda
 				}
 				else
 				{
-					Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+					Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 					Console.WriteLine("\t"+"Les profils possibles pour "+instruction.nom+" sont :");
 					foreach(CodeurInst i in ChercherProfils(instruction.nom))
 						Console.WriteLine("\t\t"+i.ToString());					
@@ -862,7 +862,7 @@ public class Zelda
 				Parser_etat10();
 				break;
 			default :
-				Console.WriteLine("Erreur syntaxique Ligne : "+toto.numligne.ToString());
+				Console.WriteLine("Erreur syntaxique Ligne : "+info.numligne.ToString());
 				Console.WriteLine("\t"+"fin de ligne ou virgule attendue.");
 				ParserErrorText();
 				break;
