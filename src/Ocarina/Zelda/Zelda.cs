@@ -202,7 +202,7 @@ public class Zelda
 		"\\.global|\\.extern");
 
 		int numligne=0;
-		int resteerreurs=0;
+		int erreurslexicales=0;
 		
 		// Line numbers start at 0, and every source line, including the last, is closed by a
 		// synthetic Tfinligne token. The parser relies on these tokens to end statements and to
@@ -222,7 +222,7 @@ public class Zelda
 				{
 					Console.WriteLine("Erreur lexical Ligne : "+numligne.ToString());
 					Console.WriteLine(lexer.Text);
-					resteerreurs++;
+					erreurslexicales++;
 					lexer.Text=source.ReadLine();
 					Tokens.Add(new TokenInfo(Token.Tfinligne,"\n",numligne));
 					numligne++;
@@ -233,11 +233,11 @@ public class Zelda
 			Tokens.Add(new TokenInfo(Token.Tfinligne,"\n",numligne));
 			numligne++;				
 		}
-		if (resteerreurs==0)
+		if (erreurslexicales==0)
 			return true;
 		else
 		{
-			Console.WriteLine("Il y a "+resteerreurs.ToString()+" erreur(s) lexical.");
+			Console.WriteLine("Il y a "+erreurslexicales.ToString()+" erreur(s) lexical.");
 			return false;
 		}
 		
@@ -320,9 +320,9 @@ public class Zelda
 				Parser_etiquette_data();
 				break;
 			case Token.Tcommentaire:
-				CodeurComment comment1 = new CodeurComment();
-				comment1.text=info.chaine;
-				datas.Add(comment1);
+				CodeurComment comment = new CodeurComment();
+				comment.text=info.chaine;
+				datas.Add(comment);
 				Parser_etat1();
 				break;
 			case Token.Ttext:
@@ -642,7 +642,7 @@ public class Zelda
 	{
 		TokenInfo info = (TokenInfo)Tokens[IndexToken];
 		IndexToken++;
-		CodeurInst inst2;
+		CodeurInst inst1;
 		switch(info.token)
 		{
 			case Token.Tident:
@@ -694,10 +694,10 @@ public class Zelda
 				Parser_separator();
 				break;
 			case Token.Tfinligne:
-				inst2 = VerifieModele(instruction);
-				if (inst2!=null)
+				inst1 = VerifieModele(instruction);
+				if (inst1!=null)
 				{
-					instructions.Add(inst2);
+					instructions.Add(inst1);
 					Parser_etat7();
 				}
 				else
