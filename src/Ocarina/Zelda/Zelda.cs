@@ -178,9 +178,7 @@ public class Zelda
 		const string r_flottant_dec="[0-9]+\\.[0-9]+";
 		//fin des exprs
 		// Expression reguliere de l'analyse lexicale
-		Type type=typeof(Token);
-		
-		MiniLexer lexer = new MiniLexer(type,
+		MiniLexer lexer = new MiniLexer(typeof(Token),
 		r_instruction,
 		r_param,
 		r_type,
